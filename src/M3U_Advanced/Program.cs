@@ -84,7 +84,7 @@ public class M3UParser
 
             string fileName = withoutKbits;
             string stationsDir = Path.GetFullPath("stations").TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
-            string outputPath = Path.GetFullPath($"stations\\{fileName}");
+            string outputPath = Path.GetFullPath(Path.Combine("stations", fileName));
             if (!outputPath.StartsWith(stationsDir, StringComparison.OrdinalIgnoreCase))
             {
                 Console.WriteLine($"Skipped title: {fileName}, File: {entry.FilePath}");
