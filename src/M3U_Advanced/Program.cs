@@ -21,7 +21,7 @@ public class M3UParser
         {
             if (line.StartsWith("#EXTINF:"))
             {
-                var parts = line.Substring(8).Split(',');
+                var parts = line.Substring(8).Split(',', 2);
                 int duration;
                 currentEntry = new M3UEntry
                 {
@@ -67,6 +67,7 @@ public class M3UParser
             Directory.CreateDirectory("stations");
         }
 
+        var usedNames = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
         foreach (var entry in entries)
         {
             string modifiedString = RemoveFirstSpace(entry.Title.Replace("/", ""));
@@ -83,6 +84,8 @@ public class M3UParser
             }
 
             string fileName = withoutKbits;
+            for (int i = 2; usedNames.Contains(fileName); i++)
+                fileName = $"{withoutKbits} ({i})";
             string stationsDir = Path.GetFullPath("stations").TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
             string outputPath = Path.GetFullPath(Path.Combine("stations", fileName));
             if (!outputPath.StartsWith(stationsDir, StringComparison.OrdinalIgnoreCase))
@@ -91,6 +94,7 @@ public class M3UParser
                 continue;
             }
 
+            usedNames.Add(fileName);
             using (StreamWriter writer = new StreamWriter(outputPath))
             {
                 writer.WriteLine($"{entry.FilePath}");

@@ -35,7 +35,8 @@ public class M3UParserTests
     public void Main_WritesAFilePerEntryUnderStations()
     {
         string dir = NewFolder("#EXTM3U\n#EXTINF:-1,Radio Paradise - 320 kbits\nhttp://stream.example/rp\n" +
-            "#EXTINF:180, Jazz/FM: smooth\nhttp://jazz.example/live\n#EXTINF:-1,..\nhttp://dots.example/\n");
+            "#EXTINF:180, Jazz/FM: smooth\nhttp://jazz.example/live\n#EXTINF:-1,..\nhttp://dots.example/\n" +
+            "#EXTINF:-1,Radio Paradise - 128 kbits\nhttp://stream.example/rp128\n");
 
         string output = RunMain(dir, "list.m3u");
 
@@ -43,8 +44,9 @@ public class M3UParserTests
         Assert.Contains("Title: JazzFM, File: http://jazz.example/live", output);
         Assert.Contains("Skipped title: .., File: http://dots.example/", output);
         string stations = Path.Combine(dir, "stations");
-        Assert.Equal(2, Directory.GetFileSystemEntries(stations).Length);
+        Assert.Equal(3, Directory.GetFileSystemEntries(stations).Length);
         Assert.Equal("http://stream.example/rp" + Environment.NewLine, File.ReadAllText(Path.Combine(stations, "Radio Paradise ")));
+        Assert.Equal("http://stream.example/rp128" + Environment.NewLine, File.ReadAllText(Path.Combine(stations, "Radio Paradise  (2)")));
         Assert.Equal("http://jazz.example/live" + Environment.NewLine, File.ReadAllText(Path.Combine(stations, "JazzFM")));
         Assert.Equal(new[] { Path.Combine(dir, "list.m3u") }, Directory.GetFiles(dir));
     }
@@ -61,12 +63,12 @@ public class M3UParserTests
     [Fact]
     public void ParseM3U_ReadsDurationTitleAndPath()
     {
-        string dir = NewFolder("#EXTM3U\nhttp://orphan.example/\n#EXTINF:42,Song\na.mp3\n#EXTINF:abc\n#comment\nb.mp3\n");
+        string dir = NewFolder("#EXTM3U\nhttp://orphan.example/\n#EXTINF:42,Song, live\na.mp3\n#EXTINF:abc\n#comment\nb.mp3\n");
 
         var entries = M3UParser.ParseM3U(Path.Combine(dir, "list.m3u"));
 
         Assert.Equal(2, entries.Count);
-        Assert.Equal((42, "Song", "a.mp3"), (entries[0].Duration, entries[0].Title, entries[0].FilePath));
+        Assert.Equal((42, "Song, live", "a.mp3"), (entries[0].Duration, entries[0].Title, entries[0].FilePath));
         Assert.Equal((-1, "Unknown", "b.mp3"), (entries[1].Duration, entries[1].Title, entries[1].FilePath));
     }
 }
