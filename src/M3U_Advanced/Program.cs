@@ -70,16 +70,16 @@ public class M3UParser
         var usedNames = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
         foreach (var entry in entries)
         {
-            string modifiedString = RemoveFirstSpace(entry.Title.Replace("/", ""));
+            string title = RemoveFirstSpace(entry.Title.Replace("/", ""));
             string pattern = "\\d+ kbits"; // Regex pattern to match "<number> kbits"
-            string withoutKbits = Regex.Replace(modifiedString, pattern, "");
+            string withoutKbits = Regex.Replace(title, pattern, "");
 
             char[] delimiters = { '-', '@', ':', '&' };
-            string[] all = withoutKbits.Split(delimiters, StringSplitOptions.RemoveEmptyEntries);
+            string[] nameParts = withoutKbits.Split(delimiters, StringSplitOptions.RemoveEmptyEntries);
 
-            foreach (var n in all)
+            foreach (var namePart in nameParts)
             {
-                withoutKbits = n;
+                withoutKbits = namePart;
                 break;
             }
 
