@@ -97,7 +97,7 @@ public class M3UParser
             usedNames.Add(fileName);
             using (StreamWriter writer = new StreamWriter(outputPath))
             {
-                writer.WriteLine($"{entry.FilePath}");
+                writer.WriteLine(entry.FilePath);
             }
 
             Console.WriteLine($"Title: {fileName}, File: {entry.FilePath}");
